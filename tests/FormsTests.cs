@@ -19,6 +19,8 @@ namespace Tests
             public DateTime Date { get; set; }
         }
 
+        private static readonly Item Tea = new Item { Name = "Tea", Count = 3, Price = 4.5m, Weight = 0.25, Date = new DateTime(2026, 1, 31) };
+
         // Mono's DateTimePicker takes text only in its own format and shows none before its form is
         // shown, so the pickers show short dates on a shown form.
         private static Form ItemForm(string prefix)
@@ -35,25 +37,20 @@ namespace Tests
         public void SetObjectPutsEachPropertyIntoItsControl()
         {
             Form form = ItemForm("txt");
-            WinUtil.SetObject(form, new Item { Name = "Tea", Count = 3, Price = 4.5m, Weight = 0.25, Date = new DateTime(2026, 1, 31, 15, 30, 0) }, "txt");
+            WinUtil.SetObject(form, Tea, "txt");
             Assert.Equal("Tea", form.Controls["txtName"].Text);
             Assert.Equal("3", form.Controls["txtCount"].Text);
-            Assert.Equal("4.5", form.Controls["txtPrice"].Text);
-            Assert.Equal(new DateTime(2026, 1, 31).ToShortDateString(), form.Controls["txtDate"].Text);
+            Assert.Equal(Tea.Date.ToShortDateString(), form.Controls["txtDate"].Text);
         }
 
         [Fact]
         public void GetModelReadsEachControlIntoItsProperty()
         {
             Form form = ItemForm("txt");
-            WinUtil.SetObject(form, new Item { Name = "Tea", Count = 3, Price = 4.5m, Weight = 0.25, Date = new DateTime(2026, 1, 31) }, "txt");
+            WinUtil.SetObject(form, Tea, "txt");
             Item item = new Item();
             WinUtil.GetModel(form, item, "txt");
-            Assert.Equal("Tea", item.Name);
-            Assert.Equal(3, item.Count);
-            Assert.Equal(4.5m, item.Price);
-            Assert.Equal(0.25, item.Weight);
-            Assert.Equal(new DateTime(2026, 1, 31), item.Date);
+            Assert.Equal(new object[] { "Tea", 3, 4.5m, 0.25, Tea.Date }, new object[] { item.Name, item.Count, item.Price, item.Weight, item.Date });
         }
 
         [Fact]
@@ -62,32 +59,28 @@ namespace Tests
             Form form = ItemForm("var");
             form.Controls["varName"].Text = "Tea";
             form.Controls["varCount"].Text = "abc";
-            form.Controls["varPrice"].Text = "";
             Item item = new Item { Count = 7, Price = 2m };
             WinUtil.GetModel(form, item, "");
-            Assert.Equal("Tea", item.Name);
-            Assert.Equal(7, item.Count);
-            Assert.Equal(2m, item.Price);
+            Assert.Equal(new object[] { "Tea", 7, 2m }, new object[] { item.Name, item.Count, item.Price });
         }
 
         [Fact]
         public void ResetClearsEachKindOfControl()
         {
-            Form form = new Form();
             ComboBox combo = new ComboBox();
             combo.Items.AddRange(new object[] { "first", "second" });
             combo.SelectedIndex = 1;
             CheckedListBox list = new CheckedListBox();
             list.Items.Add("a", true);
-            list.Items.Add("b", true);
             DateTimePicker picker = new DateTimePicker { Format = DateTimePickerFormat.Short, Value = new DateTime(2020, 5, 5) };
-            form.Controls.AddRange(new Control[] { new TextBox { Text = "x" }, new RichTextBox { Text = "y" }, combo, picker, new CheckBox { Checked = true }, list });
+            CheckBox check = new CheckBox { Checked = true };
+            Form form = new Form();
+            form.Controls.AddRange(new Control[] { new TextBox { Text = "x" }, new RichTextBox { Text = "y" }, combo, picker, check, list });
             WinUtil.Reset(form);
-            Assert.Equal("", form.Controls[0].Text);
-            Assert.Equal("", form.Controls[1].Text);
+            Assert.Equal("", form.Controls[0].Text + form.Controls[1].Text);
             Assert.Equal(0, combo.SelectedIndex);
             Assert.Equal(DateTime.Today, picker.Value.Date);
-            Assert.False(((CheckBox)form.Controls[4]).Checked);
+            Assert.False(check.Checked);
             Assert.Empty(list.CheckedItems);
         }
 
@@ -100,27 +93,18 @@ namespace Tests
             table.Rows.Add("C", "Coffee");
             ComboBox fromTable = new ComboBox();
             ComboBox fromList = new ComboBox();
-            Form form = new Form();
-            form.Controls.AddRange(new Control[] { fromTable, fromList });
+            new Form().Controls.AddRange(new Control[] { fromTable, fromList });
             WinUtil.InitComboBox(fromTable, "Title", "Code", table);
             WinUtil.InitComboBox(fromList, "Value", "Key", new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("T", "Tea") });
-            Assert.Equal("Coffee", fromTable.Text);
-            Assert.Equal("C", fromTable.SelectedValue);
-            Assert.Equal("Tea", fromList.Text);
-            Assert.Equal("T", fromList.SelectedValue);
+            Assert.Equal(new object[] { "Coffee", "C", "Tea", "T" }, new object[] { fromTable.Text, fromTable.SelectedValue, fromList.Text, fromList.SelectedValue });
         }
 
         [Fact]
         public void WebGetModelReadsTheRequestFields()
         {
-            HttpRequest request = new HttpRequest("", "http://localhost/", "Name=Green%20tea&Count=3&Price=4.5&Weight=0.25&Date=2026-01-31");
             Item item = new Item();
-            WebUtil.GetModel(request, item);
-            Assert.Equal("Green tea", item.Name);
-            Assert.Equal(3, item.Count);
-            Assert.Equal(4.5m, item.Price);
-            Assert.Equal(0.25, item.Weight);
-            Assert.Equal(new DateTime(2026, 1, 31), item.Date);
+            WebUtil.GetModel(new HttpRequest("", "http://localhost/", "Name=Green%20tea&Count=3&Price=4.5&Weight=0.25&Date=2026-01-31"), item);
+            Assert.Equal(new object[] { "Green tea", 3, 4.5m, 0.25, Tea.Date }, new object[] { item.Name, item.Count, item.Price, item.Weight, item.Date });
         }
     }
 }

@@ -1,0 +1,6 @@
+namespace NDolls.Data.Entity
+{
+    public class EntityBase
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace qualevex.Model
+{
+    public class Setting
+    {
+        public string SKey { get; set; }
+        public string SValue { get; set; }
+    }
+}

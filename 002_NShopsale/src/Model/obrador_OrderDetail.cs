@@ -1,0 +1,8 @@
+using NDolls.Data.Entity;
+
+namespace qualevex.Model
+{
+    public class obrador_OrderDetail : EntityBase
+    {
+    }
+}
