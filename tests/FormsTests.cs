@@ -16,17 +16,18 @@ namespace Tests
             public int Count { get; set; }
             public decimal Price { get; set; }
             public double Weight { get; set; }
+            public float Size { get; set; }
             public DateTime Date { get; set; }
         }
 
-        private static readonly Item Tea = new Item { Name = "Tea", Count = 3, Price = 4.5m, Weight = 0.25, Date = new DateTime(2026, 1, 31) };
+        private static readonly Item Tea = new Item { Name = "Tea", Count = 3, Price = 4.5m, Weight = 0.25, Size = 1.5f, Date = new DateTime(2026, 1, 31) };
 
         // Mono's DateTimePicker takes text only in its own format and shows none before its form is
         // shown, so the pickers show short dates on a shown form.
         private static Form ItemForm(string prefix)
         {
             Form form = new Form();
-            foreach (string name in new[] { "Name", "Count", "Price", "Weight" })
+            foreach (string name in new[] { "Name", "Count", "Price", "Weight", "Size" })
                 form.Controls.Add(new TextBox { Name = prefix + name });
             form.Controls.Add(new DateTimePicker { Name = prefix + "Date", Format = DateTimePickerFormat.Short });
             form.Show();
@@ -50,7 +51,7 @@ namespace Tests
             WinUtil.SetObject(form, Tea, "txt");
             Item item = new Item();
             WinUtil.GetModel(form, item, "txt");
-            Assert.Equal(new object[] { "Tea", 3, 4.5m, 0.25, Tea.Date }, new object[] { item.Name, item.Count, item.Price, item.Weight, item.Date });
+            Assert.Equal(new object[] { "Tea", 3, 4.5m, 0.25, 1.5f, Tea.Date }, new object[] { item.Name, item.Count, item.Price, item.Weight, item.Size, item.Date });
         }
 
         [Fact]
@@ -103,8 +104,8 @@ namespace Tests
         public void WebGetModelReadsTheRequestFields()
         {
             Item item = new Item();
-            WebUtil.GetModel(new HttpRequest("", "http://localhost/", "Name=Green%20tea&Count=3&Price=4.5&Weight=0.25&Date=2026-01-31"), item);
-            Assert.Equal(new object[] { "Green tea", 3, 4.5m, 0.25, Tea.Date }, new object[] { item.Name, item.Count, item.Price, item.Weight, item.Date });
+            WebUtil.GetModel(new HttpRequest("", "http://localhost/", "Name=Green%20tea&Count=3&Price=4.5&Weight=0.25&Size=1.5&Date=2026-01-31"), item);
+            Assert.Equal(new object[] { "Green tea", 3, 4.5m, 0.25, 1.5f, Tea.Date }, new object[] { item.Name, item.Count, item.Price, item.Weight, item.Size, item.Date });
         }
     }
 }

@@ -81,10 +81,10 @@ namespace Tests
         public void ChgmemberscoreCreditsKnownMembersOnceAndLeavesUnknownOnesOpen()
         {
             Sql("insert into qualevex_Member (MemberNo, Scores) values ('M1', 5)");
-            Sql("insert into qualevex_order (ID, FlowNo, MemberNo, ReceivablePrice, Status) values (1, 'F1', 'M1', 12.99, 0), (2, 'F2', 'M1', 3.5, 1), (3, 'F3', 'X9', 8, 0)");
+            Sql("insert into qualevex_order (ID, FlowNo, MemberNo, ReceivablePrice, Status) values (1, 'F1', 'M1', 12.99, 0), (2, 'F2', 'M1', 3.5, 1), (3, 'F3', 'X9', 8, 0), (4, null, 'M1', 2, 0)");
             new chgorder().chgmemberscore();
             new chgorder().chgmemberscore();
-            Assert.Equal(17L, Value("select Scores from qualevex_Member"));
+            Assert.Equal(19L, Value("select Scores from qualevex_Member"));
             Assert.Equal("1 12", Value("select Status || ' ' || Scores from qualevex_order where ID=1"));
             Assert.Equal(0L, Value("select Status from qualevex_order where ID=3"));
         }
@@ -110,7 +110,7 @@ namespace Tests
         [Fact]
         public void UploadGoodsMarksNewGoodsThenSendsEachChangedProductOnce()
         {
-            Sql("insert into qualevex_Goods (ID, BarCode, Name, Price, Status, UpdateTime) values (1, '690001', 'Tea', 4.5, 0, '2026-12-01 09:00:00'), (2, '690002', 'Coffee', 6, 0, '2026-12-01 09:00:00')");
+            Sql("insert into qualevex_Goods (ID, BarCode, Name, Price, Status, UpdateTime) values (1, '690001', 'Tea', 4.5, 0, '2026-12-01 09:00:00'), (2, null, 'Coffee', 6, 0, '2026-12-01 09:00:00')");
             task.UploadGoods(10);
             Assert.Equal(2L, Value("select count(*) from qualevex_Goods where Status=1 and UpdateTime='2011-11-11 11:11:11'"));
             Assert.Null(Bookmark("LastTimeGoods"));

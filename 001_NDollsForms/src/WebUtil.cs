@@ -33,11 +33,11 @@ namespace NDolls.Forms
 
                             property.SetValue(model, Convert.ToInt32(value), null);
                         }
-                        else if (property.PropertyType.ToString().ToLower().Contains("decimal") || property.PropertyType.ToString().ToLower().Contains("float"))
+                        else if (property.PropertyType.ToString().ToLower().Contains("decimal") || property.PropertyType.ToString().ToLower().Contains("single"))
                         {
                             value = container[property.Name];
 
-                            property.SetValue(model, Convert.ToDecimal(value), null);
+                            property.SetValue(model, property.PropertyType.ToString().Contains("Single") ? (object)Convert.ToSingle(value) : Convert.ToDecimal(value), null);
                         }
                         else if (property.PropertyType.ToString().ToLower().Contains("double"))
                         {

@@ -92,11 +92,11 @@ namespace NDolls.Forms
 
                             property.SetValue(model, Convert.ToInt32(value), null);
                         }
-                        else if (property.PropertyType.ToString().ToLower().Contains("decimal") || property.PropertyType.ToString().ToLower().Contains("float"))
+                        else if (property.PropertyType.ToString().ToLower().Contains("decimal") || property.PropertyType.ToString().ToLower().Contains("single"))
                         {
                             value = container.Controls.Find(prefix + property.Name, true)[0].Text;
 
-                            property.SetValue(model, Convert.ToDecimal(value), null);
+                            property.SetValue(model, property.PropertyType.ToString().Contains("Single") ? (object)Convert.ToSingle(value) : Convert.ToDecimal(value), null);
                         }
                         else if (property.PropertyType.ToString().ToLower().Contains("double"))
                         {
@@ -138,7 +138,7 @@ namespace NDolls.Forms
                             container.Controls.Find(prefix + property.Name, true)[0].Text = dt.ToShortDateString();
                     }
                     else
-                        container.Controls.Find(prefix + property.Name, true)[0].Text = property.GetValue(model, null).ToString();
+                        container.Controls.Find(prefix + property.Name, true)[0].Text = Convert.ToString(property.GetValue(model, null));
                 }
                 catch
                 {

@@ -96,7 +96,7 @@ namespace NShop.sale
                         // Marks each sent product as uploaded. The fixed 2011 update time keeps it
                         // below any stored LastTimeGoods bookmark, which is why it is not sent
                         // again as a changed product.
-                        string strsql = "update qualevex_Goods set status=1,updatetime=datetime('2011-11-11 11:11:11') where id='" + SqlText(orders[j].ID.ToString()) + "' and barcode='" + SqlText(orders[j].BarCode.ToString()) + "' ";
+                        string strsql = "update qualevex_Goods set status=1,updatetime=datetime('2011-11-11 11:11:11') where id='" + SqlText(orders[j].ID.ToString()) + "' and ifnull(barcode,'')='" + SqlText(orders[j].BarCode) + "' ";
                         temp = RepositoryBase<obrador_OrderDetail>.Excute(strsql);
                     }
                 }

@@ -35,7 +35,7 @@ namespace NShop.sale
                  if (ret > 0)
                  {
                      //更新订单完成状态，每次积分的更改只能进行一次
-                     strsql = "update qualevex_order set Status=1,Scores=" + score + " where ID='" + SqlText(returndt.Rows[i]["ID"]) + "' and MemberNo='" + SqlText(returndt.Rows[i]["MemberNo"]) + "' and FlowNo='" + SqlText(returndt.Rows[i]["FlowNo"]) + "'";
+                     strsql = "update qualevex_order set Status=1,Scores=" + score + " where ID='" + SqlText(returndt.Rows[i]["ID"]) + "' and MemberNo='" + SqlText(returndt.Rows[i]["MemberNo"]) + "' and ifnull(FlowNo,'')='" + SqlText(returndt.Rows[i]["FlowNo"]) + "'";
                      ret = NDolls.Data.RepositoryBase<obrador_OrderDetail>.Excute(strsql);
                      l += ret;
                  }
