@@ -47,7 +47,7 @@ namespace NShop.sale
                 {
                     orders.RemoveAt(orders.Count - 1);
                     json = JsonUtil.ListToJson(orders);
-                    zipjson = NShop.Funs.Encodetool.GZipCompressString(json); ;
+                    zipjson = NShop.Funs.Encodetool.GZipCompressString(json);
                 }
                 // The bookmark moves only on a reply containing "success"; a failed or timed-out
                 // send leaves it unchanged, so the same batch is read again next time.
@@ -83,21 +83,19 @@ namespace NShop.sale
                 {
                     orders.RemoveAt(orders.Count - 1);
                     json = JsonUtil.ListToJson(orders);
-                    zipjson = NShop.Funs.Encodetool.GZipCompressString(json); ;
+                    zipjson = NShop.Funs.Encodetool.GZipCompressString(json);
                 }
                 //执行上传商品的第一次：依次上传刚刚添加到商品库中的商品
                 if (orders.Count > 0 && SendJson(zipjson, "datatrans/uploadgoods/upload", "spxx").Contains("success"))
                 {
                     //更新为已经上传（1）
-                    int temp = 0;
-                    int rowsEffect = 0;
                     for (int j = 0; j < orders.Count; j++)
                     {
                         // Marks each sent product as uploaded. The fixed 2011 update time keeps it
                         // below any stored LastTimeGoods bookmark, which is why it is not sent
                         // again as a changed product.
                         string strsql = "update qualevex_Goods set status=1,updatetime=datetime('2011-11-11 11:11:11') where id='" + SqlText(orders[j].ID.ToString()) + "' and ifnull(barcode,'')='" + SqlText(orders[j].BarCode) + "' ";
-                        temp = RepositoryBase<obrador_OrderDetail>.Excute(strsql);
+                        RepositoryBase<obrador_OrderDetail>.Excute(strsql);
                     }
                 }
                 else
@@ -129,7 +127,7 @@ namespace NShop.sale
                     {
                         orders.RemoveAt(orders.Count - 1);
                         json = JsonUtil.ListToJson(orders);
-                        zipjson = NShop.Funs.Encodetool.GZipCompressString(json); ;
+                        zipjson = NShop.Funs.Encodetool.GZipCompressString(json);
                     }
                     if (orders.Count > 0 && SendJson(zipjson, "datatrans/uploadgoods/upload", "spxx").Contains("success"))
                     {
@@ -171,7 +169,7 @@ namespace NShop.sale
                 {
                     orders.RemoveAt(orders.Count - 1);
                     json = JsonUtil.ListToJson(orders);
-                    zipjson = NShop.Funs.Encodetool.GZipCompressString(json); ;
+                    zipjson = NShop.Funs.Encodetool.GZipCompressString(json);
                 }
                 if (orders.Count > 0 && SendJson(zipjson, "datatrans/uploadorder/upload", "ddxx").Contains("success"))
                 {
@@ -210,8 +208,7 @@ namespace NShop.sale
                 // Posts the form with a 10-second timeout and GBK encoding.
                 System.Net.HttpWebResponse result =
                 HttpWebResponseUtility.CreatePostHttpResponse(apiUrl, dicPara, 10000, null, Encoding.GetEncoding("GBK"), null);
-                string returnData = HttpWebResponseUtility.getResponseString(result).Trim();
-                return returnData;
+                return HttpWebResponseUtility.getResponseString(result).Trim();
             }
             catch (Exception)
             {

@@ -19,8 +19,6 @@ namespace NShop.sale
             // Only orders still at status 0 with a non-empty member number are picked up; setting
             // status to 1 below is what keeps an order from being credited twice.
             string strsql = "select * from qualevex_order where status=0 and memberno!='' ";
-            int k = 0;
-            int l = 0;
             DataTable returndt = NDolls.Data.RepositoryBase<EntityBase>.Query(strsql);
             for(int i=0;i<returndt.Rows.Count;i++)
             {
@@ -29,15 +27,13 @@ namespace NShop.sale
                 //更新会员资料，提升积分
                  strsql = "update qualevex_Member set Scores=Scores+" + score + " where MemberNo='" + SqlText(returndt.Rows[i]["MemberNo"]) + "'";
                  int ret = NDolls.Data.RepositoryBase<obrador_OrderDetail>.Excute(strsql);
-                 k += ret;
                  // The order is closed only when the member row was actually updated, so orders
                  // for unknown member numbers stay at status 0 and are retried on every run.
                  if (ret > 0)
                  {
                      //更新订单完成状态，每次积分的更改只能进行一次
                      strsql = "update qualevex_order set Status=1,Scores=" + score + " where ID='" + SqlText(returndt.Rows[i]["ID"]) + "' and MemberNo='" + SqlText(returndt.Rows[i]["MemberNo"]) + "' and ifnull(FlowNo,'')='" + SqlText(returndt.Rows[i]["FlowNo"]) + "'";
-                     ret = NDolls.Data.RepositoryBase<obrador_OrderDetail>.Excute(strsql);
-                     l += ret;
+                     NDolls.Data.RepositoryBase<obrador_OrderDetail>.Excute(strsql);
                  }
             }
         }
