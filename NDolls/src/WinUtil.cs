@@ -36,10 +36,10 @@ namespace NDolls.Forms
                 }
                 else if (c.GetType() == typeof(CheckedListBox))
                 {
-                    CheckedListBox per = c as CheckedListBox;
-                    for (int i = 0; i < per.Items.Count; i++)
+                    CheckedListBox chkList = c as CheckedListBox;
+                    for (int i = 0; i < chkList.Items.Count; i++)
                     {
-                        per.SetItemChecked(i, false);
+                        chkList.SetItemChecked(i, false);
                     }
                 }
                 else if (c.GetType() == typeof(CheckBox))

@@ -37,7 +37,7 @@ namespace NShop.sale
                     SValue = "2012-12-12 12:12:12"
                 };
             }
-            orders = gs.GetOrdersByDate(setItem.SValue, batchCount,1);
+            orders = gs.GetGoodsInByDate(setItem.SValue, batchCount,1);
             if (orders.Count > 0)
             {
                 string json = JsonUtil.ListToJson(orders);

@@ -10,7 +10,7 @@ namespace qualevex.Service
         /// Stock-in records created after lastTime (compared as text), oldest first; pageIndex 1 is
         /// the first batchCount rows.
         /// </summary>
-        public List<qualevex_Net_GoodsIn> GetOrdersByDate(string lastTime, int batchCount, int pageIndex)
+        public List<qualevex_Net_GoodsIn> GetGoodsInByDate(string lastTime, int batchCount, int pageIndex)
         {
             return RepositoryBase<qualevex_Net_GoodsIn>.QueryList("select * from qualevex_GoodsIn where CreateTime > @p0 order by CreateTime limit @p1 offset @p2", lastTime, batchCount, (pageIndex - 1) * batchCount);
         }
